@@ -101,7 +101,6 @@ namespace RenbeLio
 			// frmBookmarkItem
 			// 
 			this.AcceptButton = this.btnOK;
-			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.CancelButton = this.btnCancel;
 			this.ClientSize = new System.Drawing.Size(396, 99);
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
