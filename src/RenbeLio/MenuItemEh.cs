@@ -49,6 +49,7 @@ namespace RenbeLio
 			this.Text = strText;
 			this.mstrSubSelectText = strSubSelectText;
 			this.mstrId = strId;
+			this.mstrToolTip = strToolTip;
 			this.mobjParentObject = objParentObject;
 			this.mstrNavigateURL = strNavigateURL;
 			this.mobjPopupInfo = null;
@@ -328,14 +329,21 @@ namespace RenbeLio
 					RSSDocument objDoc = new RSSDocument(mstrURL);
 					string strItemTitle = objDoc.ChannelTitle + ": " + FormatRSSText(objDoc.GetItemTitle(0));
 					string strItemURL = objDoc.GetItemURL(0);
-					this.mmnuMenuItem.NavigateURL = strItemURL;
-					this.mmnuMenuItem.Text  = strItemTitle;
-					this.mmnuMenuItem.Enabled = true;
+					// Menu items belong to the UI thread, so the changes are handed to the toolbar's
+					// thread.
+					mobjParent.BeginInvoke((MethodInvoker)delegate
+					{
+						this.mmnuMenuItem.NavigateURL = strItemURL;
+						this.mmnuMenuItem.Text  = strItemTitle;
+						this.mmnuMenuItem.Enabled = true;
+					});
 				}
 				else if(intDisplayCount>1)
 				{
 					RSSDocument objDoc = new RSSDocument(mstrURL);
-					this.mmnuMenuItem.Text  = objDoc.ChannelTitle;
+					intDisplayCount = Math.Min(intDisplayCount, objDoc.mobjDoc.GetElementsByTagName("item").Count);
+					string strChannelTitle = objDoc.ChannelTitle;
+					mobjParent.BeginInvoke((MethodInvoker)delegate { this.mmnuMenuItem.Text  = strChannelTitle; });
 					System.Windows.Forms.MenuItem[] objMenuItemArray = new System.Windows.Forms.MenuItem[intDisplayCount];
 					for(int i=0;i<intDisplayCount;i++)
 					{
@@ -347,13 +355,18 @@ namespace RenbeLio
 					}
 					while(mbtn.IsMenuVisible) System.Threading.Thread.Sleep(250);
 					System.Threading.Thread.Sleep(100);
-					this.mmnuMenuItem.MenuItems.AddRange(objMenuItemArray);
-					this.mmnuMenuItem.Enabled = true;
+					mobjParent.BeginInvoke((MethodInvoker)delegate
+					{
+						this.mmnuMenuItem.MenuItems.AddRange(objMenuItemArray);
+						this.mmnuMenuItem.Enabled = true;
+					});
 				}
 			}
 			catch(System.Exception e)
 			{
-				this.mmnuMenuItem.Text = e.Message;
+				// A toolbar that is already gone has no thread to hand the message to.
+				if(mobjParent.IsHandleCreated)
+					mobjParent.BeginInvoke((MethodInvoker)delegate { this.mmnuMenuItem.Text = e.Message; });
 			}
 		}
 
@@ -373,8 +386,9 @@ namespace RenbeLio
 		{
 			System.Net.WebClient objWebClient = new System.Net.WebClient();
 			byte[] byteArray = objWebClient.DownloadData(this.URL);
-			System.Text.UTF7Encoding enc = new System.Text.UTF7Encoding();
-			string strContent = enc.GetString(byteArray);
+			// Feeds are read as UTF-8 unless a byte order mark says otherwise.
+			System.IO.StreamReader objReader = new System.IO.StreamReader(new System.IO.MemoryStream(byteArray), System.Text.Encoding.UTF8);
+			string strContent = objReader.ReadToEnd();
 			
 			mobjDoc = new System.Xml.XmlDocument();
 			mobjDoc.XmlResolver = null;
@@ -407,7 +421,7 @@ namespace RenbeLio
 				objXmlNodeList_Channel = objXmlElement_Channel.GetElementsByTagName("title");
 				if(objXmlNodeList_Channel.Count==0) 
 					return "Unknown title for channel";
-				return objXmlNodeList_Channel[0].FirstChild.Value;
+				return objXmlNodeList_Channel[0].InnerText;
 			}
 		}
 		public string GetItemTitle(int intIndex)
@@ -417,7 +431,7 @@ namespace RenbeLio
 			System.Xml.XmlElement objXmlElement_Item = (System.Xml.XmlElement)objXmlNodeList_Item[intIndex];
 			objXmlNodeList_Item = objXmlElement_Item.GetElementsByTagName("title");
 			if(objXmlNodeList_Item.Count==0) return "Okänd titel";
-			return objXmlNodeList_Item[0].FirstChild.Value;
+			return objXmlNodeList_Item[0].InnerText;
 		}
 
 		public string GetItemURL(int intIndex)
@@ -427,7 +441,7 @@ namespace RenbeLio
 			System.Xml.XmlElement objXmlElement_Item = (System.Xml.XmlElement)objXmlNodeList_Item[intIndex];
 			objXmlNodeList_Item = objXmlElement_Item.GetElementsByTagName("link");
 			if(objXmlNodeList_Item.Count==0) return "";
-			return objXmlNodeList_Item[0].FirstChild.Value;
+			return objXmlNodeList_Item[0].InnerText;
 		}
 
 		public string URL

@@ -374,6 +374,9 @@ namespace RenbeLio
         {
             try
             {
+                // A null label means the edit was cancelled or left the text as it was.
+                if(e.Label == null)
+                    return;
                 System.Xml.XmlElement objElm = (System.Xml.XmlElement)this.trwTree.SelectedNode.Tag;
                 int intLinkId = int.Parse(objElm.Attributes.GetNamedItem("LinkId").Value);
 
@@ -452,7 +455,8 @@ namespace RenbeLio
                 int intCounter = 1;
                 string strDefaultText = "Ny Mapp";
                 string strNewFolder = strDefaultText;
-                // The name is checked against the root nodes, or the selected node's children.
+                // The name is checked against the root nodes, or the children of the folder that
+                // it goes into.
                 // After each clash the counter goes up and the scan restarts at i = -1, so each
                 // new name is checked against every sibling. With "Ny Mapp" and "Ny Mapp (1)"
                 // present, the result is "Ny Mapp (2)".
@@ -472,9 +476,12 @@ namespace RenbeLio
                 else
                 {
                     //Search branch
-                    for ( int i=0; i<this.trwTree.SelectedNode.Nodes.Count; i++ )
+                    TreeNode nodBranch = this.trwTree.SelectedNode;
+                    while ( int.Parse(((System.Xml.XmlElement)nodBranch.Tag).Attributes.GetNamedItem("LinkId").Value) != intParentId )
+                        nodBranch = nodBranch.Parent;
+                    for ( int i=0; i<nodBranch.Nodes.Count; i++ )
                     {
-                        if ( strNewFolder == this.trwTree.SelectedNode.Nodes[i].Text )
+                        if ( strNewFolder == nodBranch.Nodes[i].Text )
                         {
                             strNewFolder = strDefaultText + " (" + intCounter.ToString() + ")";
                             i=-1;
@@ -554,6 +561,7 @@ namespace RenbeLio
                     frmBookmarkItem frmItem = new frmBookmarkItem(mobjToolbar, int.Parse(objElm.Attributes.GetNamedItem("LinkId").Value));
                     if(frmItem.ShowDialog(this) == DialogResult.OK)
                         UpdateWindow(frmItem.LinkId);
+                    frmItem.Dispose();
                 }
                 else
                     this.trwTree.SelectedNode.BeginEdit();
@@ -776,6 +784,8 @@ namespace RenbeLio
             {
                 this.Cursor = Cursors.WaitCursor;
 
+                if(this.trwTree.SelectedNode == null)
+                    return;
                 System.Xml.XmlElement objElm = (System.Xml.XmlElement)this.trwTree.SelectedNode.Tag;
                 int intLinkId = int.Parse(objElm.Attributes.GetNamedItem("LinkId").Value);
 
@@ -805,6 +815,8 @@ namespace RenbeLio
             {
                 this.Cursor = Cursors.WaitCursor;
 
+                if(this.trwTree.SelectedNode == null)
+                    return;
                 System.Xml.XmlElement objElm = (System.Xml.XmlElement)this.trwTree.SelectedNode.Tag;
                 int intLinkId = int.Parse(objElm.Attributes.GetNamedItem("LinkId").Value);
 
@@ -852,6 +864,7 @@ namespace RenbeLio
             frmBookmarkItem frmItem = new frmBookmarkItem(mobjToolbar);
             if(frmItem.ShowDialog(this) == DialogResult.OK)
                 UpdateWindow(frmItem.LinkId);
+            frmItem.Dispose();
         }
 
         /// <summary>

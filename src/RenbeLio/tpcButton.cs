@@ -167,7 +167,8 @@ namespace RenbeLio
 				rectButton.Width -= 1; rectButton.Height -= 1;
 				// Hover gradient: the changing channels start low and rise 3 per row (6 for blue
 				// in Yellow), ending near 255. For Height 20, rectButton.Height is 19, so the
-				// start is 255 - 3*20 = 195 and the last row is 195 + 19*3 = 252.
+				// start is 255 - 3*20 = 195 and the last row is 195 + 19*3 = 252. On tall
+				// buttons the start is below 0, and those rows are drawn at 0.
 				if (blnMouseIsOver) 
 				{
 						double dblR = 255;
@@ -176,10 +177,6 @@ namespace RenbeLio
 						
 						if (menuColorMode == EColorMode.Normal)
 						{
-								// Larger heights push the start value below 0, and Color.FromArgb
-								// then throws. With a step of 3 this happens once
-								// rectButton.Height is 85 or more, or 42 or more for the Yellow
-								// step of 6.
 								dblR = 255 - 3*(rectButton.Height+1);
 								dblG = 255 - 3*(rectButton.Height+1);
 						}
@@ -221,13 +218,14 @@ namespace RenbeLio
 								}
 								// Rows are drawn at y = i and not rectButton.Y + i, so the fill
 								// begins at the control's top edge.
-								gra.DrawLine(new Pen(Color.FromArgb((int) dblR, (int) dblG, (int) dblB), 1), rectButton.X, i, rectButton.Right, i);
+								using (Pen pen = new Pen(Color.FromArgb(Math.Max((int) dblR, 0), Math.Max((int) dblG, 0), Math.Max((int) dblB, 0)), 1))
+										gra.DrawLine(pen, rectButton.X, i, rectButton.Right, i);
 						}
 				}
 				else 
 				{
-						// Resting gradient: it fades down from white. Tall buttons can push a
-						// channel below 0, for example Red or Green after 83 rows at 3.1 each.
+						// Resting gradient: it fades down from white. On tall buttons a channel
+						// stops at 0, for example Red or Green after 83 rows at 3.1 each.
 						double dblR = 255;
 						double dblG = 255;
 						double dblB = 255;
@@ -253,7 +251,8 @@ namespace RenbeLio
 										dblB -= 6.1;
 								}
 
-								gra.DrawLine(new Pen(Color.FromArgb((int) dblR, (int) dblG, (int) dblB), 1), rectButton.X, i, rectButton.Right, i);
+								using (Pen pen = new Pen(Color.FromArgb(Math.Max((int) dblR, 0), Math.Max((int) dblG, 0), Math.Max((int) dblB, 0)), 1))
+										gra.DrawLine(pen, rectButton.X, i, rectButton.Right, i);
 						}
 				}
 
@@ -360,7 +359,7 @@ namespace RenbeLio
 				{
 					// Width and height are reduced by 1 because DrawRectangle draws one pixel
 					// wider and taller than given.
-					gra.DrawRectangle (new Pen(colShade, 1), rect.Left+intAdjust, rect.Top+intAdjust, rect.Width-intAdjust-1, rect.Height-intAdjust-1);	
+					gra.DrawRectangle (new Pen(colShade, 1), rect.Left+intAdjust, rect.Top+intAdjust, rect.Width-2*intAdjust-1, rect.Height-2*intAdjust-1);	
 				}
 			}
 		}
@@ -625,8 +624,7 @@ namespace RenbeLio
 			}
 			set 
 			{ 
-				// The text box is created only once, and removing it drops the reference. Its
-				// KeyDown handler is not detached on removal.
+				// The text box is created only once, and removing it disposes it.
 				if (mobjTextBox == null && value != false)
 				{
 					mobjTextBox = new System.Windows.Forms.TextBox();
@@ -637,6 +635,7 @@ namespace RenbeLio
 				else if (mobjTextBox != null && value == false)
 				{
 					this.Controls.Remove(mobjTextBox);
+					mobjTextBox.Dispose();
 					mobjTextBox = null;
 					this.Refresh ();
 				}

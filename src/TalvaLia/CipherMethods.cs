@@ -79,7 +79,7 @@ namespace TalvaLia
 
 				if (iValue > 255)
 				{
-					string strError = "Illegal character! ('" + achMessage[i].ToString() + "' " + ((int) achMessage[i]).ToString() + ", '" + strMessage.Substring(i -20, 40) + "')";
+					string strError = "Illegal character! ('" + achMessage[i].ToString() + "' " + ((int) achMessage[i]).ToString() + ", '" + strMessage.Substring(Math.Max(i -20, 0), Math.Min(40, strMessage.Length - Math.Max(i -20, 0))) + "')";
 					Debug.WriteLine(strError);
 					throw new Exception(strError);
 				}

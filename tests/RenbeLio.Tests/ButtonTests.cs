@@ -105,5 +105,20 @@ namespace RenbeLio.Tests
 			Edge(btn);
 			Assert.True(btn.Width > intWidth);
 		}
+
+		[Fact]
+		public void TallYellowFaceEndsItsGradientAtYellow()
+		{
+			tpcButton btn = Shown(new tpcButton());
+			btn.Rounded = true;
+			btn.SetColorMode("Yellow");
+			btn.Height = 64;
+			Bitmap bmp = new Bitmap(btn.Width, btn.Height);
+			btn.DrawToBitmap(bmp, new Rectangle(0, 0, btn.Width, btn.Height));
+			Assert.Equal(Color.FromArgb(255, 255, 0).ToArgb(), bmp.GetPixel(btn.Width / 2, btn.Height - 5).ToArgb());
+			Helper.Call(btn, "OnMouseEnter", EventArgs.Empty);
+			btn.DrawToBitmap(bmp, new Rectangle(0, 0, btn.Width, btn.Height));
+			Assert.Equal(Color.FromArgb(255, 255, 0).ToArgb(), bmp.GetPixel(btn.Width / 2, 5).ToArgb());
+		}
 	}
 }

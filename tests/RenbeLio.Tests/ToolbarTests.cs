@@ -89,16 +89,16 @@ namespace RenbeLio.Tests
 		[Fact]
 		public void RSSItemFillsFromTheFeedOrShowsItsError()
 		{
-			ctrToolbar objToolbar = Helper.NewToolbar();
+			ctrToolbar objToolbar = Helper.ShownToolbar();
 			List<object[]> objNavigations = Navigations(objToolbar);
 			MenuItemEh mnuOne = RSSItem(objToolbar, Helper.ServiceRoot + "/rss.xml", "1");
 			MenuItemEh mnuThree = RSSItem(objToolbar, Helper.ServiceRoot + "/rss.xml", "3");
 			MenuItemEh mnuBroken = RSSItem(objToolbar, "http://127.0.0.1:1/rss.xml", "1");
 			Helper.WaitFor(() => mnuOne.Enabled && mnuThree.Enabled && mnuBroken.Text != "");
 
-			Assert.Equal("Exempelnytt: Forsta nyheten", mnuOne.Text);
+			Assert.Equal("Exempelnytt: Första nyheten", mnuOne.Text);
 			Assert.Equal("Exempelnytt", mnuThree.Text);
-			Assert.Equal(new[] { "Forsta nyheten", "Andra nyheten", "Tredje nyheten" }, mnuThree.MenuItems.Cast<MenuItem>().Select(mnu => mnu.Text));
+			Assert.Equal(new[] { "Första nyheten", "Andra nyheten + bilder", "Tredje nyheten" }, mnuThree.MenuItems.Cast<MenuItem>().Select(mnu => mnu.Text));
 			Assert.False(mnuBroken.Enabled);
 			mnuOne.PerformClick();
 			mnuThree.MenuItems[1].PerformClick();
