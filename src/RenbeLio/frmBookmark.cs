@@ -13,7 +13,7 @@ namespace RenbeLio
 		private System.Windows.Forms.Button btnClose;
 		private System.Windows.Forms.TreeView trwTree;
 		private System.Windows.Forms.Button btnNewFolder;
-		private System.Windows.Forms.Button btnRremove;
+		private System.Windows.Forms.Button btnRemove;
 		private System.Windows.Forms.ImageList imlImage;
 		private System.Windows.Forms.Button btnChangeName;
 		private System.ComponentModel.IContainer components;
@@ -76,7 +76,7 @@ namespace RenbeLio
 			this.trwTree = new System.Windows.Forms.TreeView();
 			this.imlImage = new System.Windows.Forms.ImageList(this.components);
 			this.btnNewFolder = new System.Windows.Forms.Button();
-			this.btnRremove = new System.Windows.Forms.Button();
+			this.btnRemove = new System.Windows.Forms.Button();
 			this.btnChangeName = new System.Windows.Forms.Button();
 			this.lblItem = new System.Windows.Forms.Label();
 			this.lblCollector = new System.Windows.Forms.Label();
@@ -141,16 +141,16 @@ namespace RenbeLio
 			this.btnNewFolder.Text = "Ny mapp";
 			this.btnNewFolder.Click += new System.EventHandler(this.btnNewFolder_Click);
 			// 
-			// btnRremove
+			// btnRemove
 			// 
-			this.btnRremove.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.btnRremove.Enabled = false;
-			this.btnRremove.Location = new System.Drawing.Point(428, 92);
-			this.btnRremove.Name = "btnRremove";
-			this.btnRremove.Size = new System.Drawing.Size(96, 23);
-			this.btnRremove.TabIndex = 4;
-			this.btnRremove.Text = "Ta bort";
-			this.btnRremove.Click += new System.EventHandler(this.btnRremove_Click);
+			this.btnRemove.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnRemove.Enabled = false;
+			this.btnRemove.Location = new System.Drawing.Point(428, 92);
+			this.btnRemove.Name = "btnRemove";
+			this.btnRemove.Size = new System.Drawing.Size(96, 23);
+			this.btnRemove.TabIndex = 4;
+			this.btnRemove.Text = "Ta bort";
+			this.btnRemove.Click += new System.EventHandler(this.btnRemove_Click);
 			// 
 			// btnChangeName
 			// 
@@ -258,7 +258,7 @@ namespace RenbeLio
 																		  this.lblCollector,
 																		  this.lblItem,
 																		  this.btnChangeName,
-																		  this.btnRremove,
+																		  this.btnRemove,
 																		  this.btnNewFolder,
 																		  this.trwTree,
 																		  this.btnClose});
@@ -408,7 +408,7 @@ namespace RenbeLio
             }
         }
 
-        private void btnRremove_Click(object sender, System.EventArgs e)
+        private void btnRemove_Click(object sender, System.EventArgs e)
         {
             try
             {
@@ -542,7 +542,7 @@ namespace RenbeLio
         private void trwTree_AfterSelect(object sender, System.Windows.Forms.TreeViewEventArgs e)
         {
             this.btnChangeName.Enabled = true;
-            this.btnRremove.Enabled = true;
+            this.btnRemove.Enabled = true;
         }
 
         private void btnChangeName_Click(object sender, System.EventArgs e)

@@ -131,9 +131,9 @@ namespace RenbeLio.Tests
 			// Removal asks first, and takes what lies under the folder.
 			Helper.Answer(f => f.DialogResult = DialogResult.Cancel);
 			Select(trw, "Arkiv");
-			Click(frm, "btnRremove");
+			Click(frm, "btnRemove");
 			Helper.Answer(f => f.DialogResult = DialogResult.OK);
-			Click(frm, "btnRremove");
+			Click(frm, "btnRemove");
 			Assert.Equal("Ny Mapp (1)(Ny Mapp)", Texts(trw.Nodes));
 		}
 	}
