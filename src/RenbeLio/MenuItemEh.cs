@@ -241,17 +241,15 @@ namespace RenbeLio
 		
 		public PopupInfo(string strPopupInfoData)
 		{
-			string strPopupFeatures = strPopupInfoData;
-			
-			string[] strArray_Windows1252Popup = strPopupFeatures.Split(',');
-			for(int i=0;i<strArray_Windows1252Popup.Length;i++)
+			string[] strArray_PopupFeatures = strPopupInfoData.Split(',');
+			for(int i=0;i<strArray_PopupFeatures.Length;i++)
 			{
-				int intPos = strArray_Windows1252Popup[i].IndexOf("=");
+				int intPos = strArray_PopupFeatures[i].IndexOf("=");
 				if(intPos != -1)
 				{
 
-					string strName = strArray_Windows1252Popup[i].Substring(0,intPos);
-					string strValue = strArray_Windows1252Popup[i].Substring(intPos+1);
+					string strName = strArray_PopupFeatures[i].Substring(0,intPos);
+					string strValue = strArray_PopupFeatures[i].Substring(intPos+1);
 					switch(strName.ToLower())
 					{
 						case "width":
