@@ -61,7 +61,7 @@ namespace RenbeLio
                 // culture too, so the text only reads back under matching culture settings.
                 // Seconds are kept but fractions are dropped.
                 ele.SetAttribute("StartDate", mdatStartDate.ToShortDateString() + " " + mdatStartDate.ToLongTimeString());
-                return (XmlNode)ele;
+                return ele;
             }
         }
     }

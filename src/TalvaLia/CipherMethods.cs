@@ -42,7 +42,7 @@ namespace TalvaLia
 		string DecipherEx(byte[] btaData)
 		{
 			UnicodeEncoding ue = new UnicodeEncoding();
-			return Decipher((ue as Encoding).GetString(btaData));
+			return Decipher(ue.GetString(btaData));
 		}
 
 		string DecipherEx(string strData)
