@@ -709,4 +709,3 @@ namespace RenbeLio
 		}
 	} // Class
 } // namespace
-internal class SharedState { internal static System.Collections.Hashtable Table; }
