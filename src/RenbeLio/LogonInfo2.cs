@@ -170,9 +170,7 @@ namespace RenbeLio
     
 		private void Save()
 		{
-			string strXML = this.XmlString;
-
-			ctrToolbar.Write(mstrCacheFileName,strXML);
+			ctrToolbar.Write(mstrCacheFileName,this.XmlString);
 		}
 
 		public void LoadFile(string strCacheFileName)
